@@ -446,59 +446,23 @@ namespace RemoteSync
         }
 
         /// <summary>
-        /// Only the first '#'-separated part is examined, because the loop returns on its first
-        /// pass. That part is returned if it contains a '.', and "" otherwise. So "123#a.txt" gives
-        /// "", and a key with no '#' is returned whole only if it has a dot.
+        /// The name is all before the last '#', so it may hold dots, '#' or neither: "a#b.txt#123"
+        /// gives "a#b.txt". A key with no '#' is returned whole.
         /// </summary>
         public string getfileName(string key)      //filename
         {
-            string val = "#";
-            char[] delimiters = val.ToCharArray();
-            string val1 = ".";
-            char[] delimiters1 = val1.ToCharArray();
-            string[] st = key.Split(delimiters);
-            string st2 = "";
-            foreach (string value in st)
-            {
-                if (value.IndexOfAny(delimiters1) != -1)
-                {
-
-                    st2 = value;
-                }
-                // This return sits inside the loop, so later parts never become the name.
-                return st2;
-            }
-
-            return st2;
-
+            int last = key.LastIndexOf('#');
+            return last < 0 ? key : key.Substring(0, last);
         }
 
         /// <summary>
-        /// Returns the first '#'-separated part that has no '.', or "" if every part has one. For
-        /// example, "a.txt#123" gives "123", and "a.b#c.d" gives "".
+        /// The time is all after the last '#', or "" if there is none. For example, "README#123"
+        /// gives "123".
         /// </summary>
         public string getfileTime(string key)     //filetime
         {
-            string val = "#";
-            char[] delimiters = val.ToCharArray();
-            string val1 = ".";
-            char[] delimiters1 = val1.ToCharArray();
-            string[] st = key.Split(delimiters);
-            string st2 = "";
-            foreach (string value in st)
-            {
-                if (value.IndexOfAny(delimiters1) == -1)
-                {
-
-
-                    st2 = value;
-                    return st2;
-                }
-
-            }
-
-            return st2;
-
+            int last = key.LastIndexOf('#');
+            return last < 0 ? "" : key.Substring(last + 1);
         }
 
         /// <summary>
