@@ -145,6 +145,8 @@ namespace RemoteSync
 
     public void PopFolders(TreeNode node, string strCurrDir, TreeNodeCollection fileAndFolderCollection, bool doTwoLevel)
     {
+      // The table still holds the folders already shown, which must not be added again.
+      tv.getDrFolderTab().Clear();
       tv.PopulateFolders(node, strCurrDir, fileAndFolderCollection, doTwoLevel);
       subProc();
     }
@@ -357,9 +359,11 @@ namespace RemoteSync
           TreeNodeCollection treeSubNodes = node.Nodes;
           foreach (TreeNode subnode in treeSubNodes)
           {            
-            // The return value is ignored; the result travels through ParentNode, and the walk of
-            // siblings goes on after a match.
+            // The return value is ignored; the result travels through ParentNode, and the walk
+            // stops at the first match.
             IsParent(subnode, parent, ref ParentNode);            
+            if (ParentNode != null)
+              break;
           }
         }       
       }
