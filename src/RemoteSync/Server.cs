@@ -26,7 +26,7 @@ namespace RemoteSync
         {
             serverForm = form;
             chan = new TcpServerChannel("server" + port.ToString(), port);
-            ChannelServices.RegisterChannel(chan);
+            ChannelServices.RegisterChannel(chan, false);
             // Each message gets a handler of its own, which finds the form through GetServerForm
             RemotingConfiguration.RegisterWellKnownServiceType(
                 typeof(ServerMsgHandler), "ServerMsgHandlerObject", WellKnownObjectMode.SingleCall);
