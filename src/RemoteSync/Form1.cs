@@ -264,8 +264,12 @@ namespace RemoteSync
         {
             Hashtable files = new Hashtable();
             FileEncoder enc = new FileEncoder();
-            foreach (string f in Directory.GetFiles(txtLocalFolder.Text, txtLocalPattern.Text))
-                files[Path.GetFileName(f) + "#" + File.GetLastWriteTimeUtc(f).ToString()] = enc.ReadFile(f);
+            try
+            {
+                foreach (string f in Directory.GetFiles(txtLocalFolder.Text, txtLocalPattern.Text))
+                    files[Path.GetFileName(f) + "#" + File.GetLastWriteTimeUtc(f).ToString()] = enc.ReadFile(f);
+            }
+            catch (Exception ex) { MessageBox.Show(ex.Message); return; }
             PostMsg(msgHandler.formLocalFilePushReq(txtRemoteFolder.Text, files, txtLocalMachine.Text, localPort),
                 txtRemoteMachine.Text, txtRemotePort.Text);
         }

@@ -113,6 +113,17 @@ namespace RemoteSync.Tests
         }
 
         [Fact]
+        public void Push_from_an_empty_folder_field_says_why_and_keeps_the_window()
+        {
+            F.Set("txtLocalFolder", "");
+            F.Form.BeginInvoke((Action)(() => F.Find<Button>("btnPush").PerformClick()));
+            Form box = null;
+            Assert.True(F.WaitFor(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != F.Form)) != null));
+            F.Ui(() => box.Close());
+            Assert.True(F.WaitFor(() => Application.OpenForms.Count == 1));
+        }
+
+        [Fact]
         public void Pull_by_pattern_brings_matching_files()
         {
             string src = Folder("rs-pull", "a.txt", "b.txt", "c.dat");
