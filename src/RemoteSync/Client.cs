@@ -94,14 +94,13 @@ namespace RemoteSync
 
 				// Seperate Sender is created to pass each messages
 				// Client is interested in Multiple Messages
-				do{
-					enMsg = sendQ.deQ();
+				while ((enMsg = sendQ.deQ()) != "quit")
+				{
 					EncodeMsg(ref enMsg);
 					Sender msgSender = new Sender(proxy, enMsg);
 					Thread msgSendT = new Thread(new ThreadStart(msgSender.threadProc));
 					msgSendT.Start();
 				}
-					while (sendQ.deQ() != "quit") ;
 
 
 			}

@@ -38,6 +38,8 @@ namespace RemoteSync
 			}
 			catch
 			{
+				if(br != null)
+					br.Close();  // the received file is released whatever failed
 				MessageBox.Show("Could not open file!");
 				return false;
 			}
@@ -67,7 +69,8 @@ namespace RemoteSync
 		{// OverWriteFile function is Responsible for writing the file as requested with 
 			// the help of the Content contained in the File with the help of a
 			// Binary Reader
-			wb.OpenBinaryFile(path, filename);
+			if(!wb.OpenBinaryFile(path, filename))  // OpenBinaryFile has shown why
+				throw new IOException("Could not write " + filename);
 			byte[] block = new byte[1024];
 			while (size > 0)
 			{
@@ -80,5 +83,7 @@ namespace RemoteSync
 				catch(Exception ex)
 				{
 					MessageBox.Show(ex.Message);
+					wb.CloseBinaryFile();  // the copy stops, and RequestOverWrite reports it
+					throw;
 				}
 }}}}

@@ -108,8 +108,8 @@ namespace RemoteSync
         IEnumerator drEnum = RootdrList.GetEnumerator();
         while (drEnum.MoveNext())
         {
-          // DFEnum is not reset, so it is used up on the first drive; later drives and roots find
-          // no matches.
+          // DFEnum is reset for each drive, so every drive finds its folders.
+          DFEnum.Reset();
           while (DFEnum.MoveNext())
           {
             // Drives are matched to table keys by their string form, not by node identity.
@@ -319,7 +319,12 @@ namespace RemoteSync
         {
           XmlNodeList subdirTable = node.ChildNodes;
           TreeNode parentNode = findParentNode(parent);
+          // A reply for a node the tree no longer shows is dropped.
+          if (parentNode == null)
+            return;
           TreeNode selectNode = findSelectedNode(parentNode, nodeIdx, selectedNode);
+          if (selectNode == null)
+            return;
           TreeNodeCollection fileAndFolderCollectionSubDirs = selectNode.Nodes;
           // A node that already has children has been expanded before, so the reply is dropped and
           // no duplicate entries are added.
@@ -377,8 +382,7 @@ namespace RemoteSync
     public TreeNode findSelectedNode(TreeNode parentnode, string index, string remoteselectednode)
     {
       TreeNode selectedNode = null;
-      // Throws FormatException when NodeIndex was absent or not numeric; a null parent node throws
-      // before this, on the Nodes access.
+      // Throws FormatException when NodeIndex was absent or not numeric.
       int idx = Convert.ToInt32(index);
       TreeNodeCollection parentnodes = parentnode.Nodes;
       for (int i = 0; i < parentnodes.Count; i++)
@@ -394,8 +398,7 @@ namespace RemoteSync
           }
         }
       }
-      // Null when the index is out of range or the text differs; the caller then fails on
-      // selectNode.Nodes.
+      // Null when the index is out of range or the text differs; the caller then drops the reply.
       return selectedNode;
     }
   }

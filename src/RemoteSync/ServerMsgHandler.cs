@@ -342,7 +342,10 @@ namespace RemoteSync
                     return;
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         /*----< Overwrite the new file from the local and remote machine depending on the time
@@ -368,6 +371,8 @@ namespace RemoteSync
             }
             catch
             {
+                // a time that cannot be read is named back as a clash, and the file is kept
+                timeClashfiles.Add(fileName);
                 return false;
             }
         }
@@ -411,7 +416,10 @@ namespace RemoteSync
                 if (MsgEv != null)
                     form.BeginInvoke(MsgEv, new object[] { remPullReplyMsg, machine, port });
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
 
@@ -646,7 +654,10 @@ namespace RemoteSync
                 if (MsgEv != null)
                     form.BeginInvoke(MsgEv, new object[] { remPullReplyMsg, machine, port });
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
     } //end class
 }

@@ -116,7 +116,9 @@ namespace RemoteSync
                         //populates the drivefolder table with the arraylist subfolders
                         DriveFolderTable[node] = arrSubDrTN;
                         //Calls the aide_popfolder to create tree nodes for files of this directory
-                        aide_popfolders(path, doTwoLevel, subDrList);
+                        //A folder that cannot be listed is shown without subfolders; its siblings still follow
+                        try { aide_popfolders(path, doTwoLevel, subDrList); }
+                        catch (UnauthorizedAccessException) { }
                     }
                 }
                 catch { } // Nothing catched

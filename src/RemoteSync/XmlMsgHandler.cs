@@ -132,7 +132,8 @@ namespace RemoteSync
             memStream.Write(buffer, 0, buffer.Length);
             memStream.Flush();
             memStream.Position = 0;
-            doc.Load(memStream);
+            // Read back as the UTF-8 written here, whatever encoding the declaration names.
+            doc.Load(new StreamReader(memStream, utf8Enc));
             // Only direct children of the root element are searched. A Type element nested deeper
             // is ignored.
             string msgType = findmsgType();     //checking its Type

@@ -1,10 +1,14 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
+using ClientForm;
 using Xunit;
 
 namespace RemoteSync.Tests
@@ -68,6 +72,10 @@ namespace RemoteSync.Tests
             F.Ui(() => F.Find<TreeView>("tvRemote").SelectedNode = node);
             Assert.True(F.WaitFor(() => F.Get("statusBar") == "Remote machine files loaded..."));
             Assert.Equal(1, F.Ui(() => node.Nodes.Count));
+
+            // A reply for a folder the tree does not show changes nothing
+            F.Ui(() => F.Form.genremoteFiles(new XmlMsgHandler().formTVSelectReplyMsg("rs-gone", new ArrayList(), new Hashtable(), "localhost", "1", "0", "rs-nowhere")));
+            Assert.Equal(1, F.Ui(() => node.Nodes.Count));
         }
 
         private static int CountNodes(TreeNodeCollection nodes)
@@ -110,6 +118,26 @@ namespace RemoteSync.Tests
             Assert.True(F.WaitFor(() => F.Form.Warnings.Count > 0));
             Assert.Contains("a.txt", (string)F.Form.Warnings[0]);
             Assert.Equal("newer", File.ReadAllText(there));
+        }
+
+        [Fact]
+        public void Push_requests_queued_together_are_all_sent()
+        {
+            string one = Folder("rs-queue-1"), two = Folder("rs-queue-2");
+            string port = F.Port.ToString();
+            Hashtable files = new Hashtable();
+            files["a.txt#" + DateTime.UtcNow.ToString()] = Convert.ToBase64String(Encoding.UTF8.GetBytes("queued"));
+            XmlMsgHandler handler = new XmlMsgHandler();
+            BlockingQueue q = new BlockingQueue();
+            q.enQ(handler.formLocalFilePushReq(one, files, "localhost", port));
+            Client client = new Client(F.Form, "localhost", port);
+            client.SetUpChannelToServer();
+            client.ActivateRemoteObject();
+            Thread send = new Thread(() => client.SendMsg(handler.formLocalFilePushReq(two, files, "localhost", port), q));
+            send.IsBackground = true;
+            send.Start();
+            Assert.True(send.Join(30000), "SendMsg does not return");
+            Assert.True(F.WaitFor(() => File.Exists(Path.Combine(one, "a.txt")) && File.Exists(Path.Combine(two, "a.txt"))));
         }
 
         [Fact]

@@ -19,6 +19,13 @@ namespace RemoteSync.Tests
         }
 
         [Fact]
+        public void Message_naming_an_ANSI_code_page_keeps_its_non_ASCII_text()
+        {
+            string msg = "<?xml version=\"1.0\" encoding=\"Windows-1252\"?><Message><Type>\u00d6l-M\u00fchle</Type></Message>";
+            Assert.Equal("\u00d6l-M\u00fchle", new XmlMsgHandler().msgParser(msg));
+        }
+
+        [Fact]
         public void Parent_found_by_text_is_the_first_in_depth_first_order()
         {
             TreeView tv = new TreeView();
