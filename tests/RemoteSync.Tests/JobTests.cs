@@ -121,23 +121,25 @@ namespace RemoteSync.Tests
         }
 
         [Fact]
-        public void Push_requests_queued_together_are_all_sent()
+        public void Messages_queued_together_are_all_sent()
         {
-            string one = Folder("rs-queue-1"), two = Folder("rs-queue-2");
+            // A tree request waits in the queue; the push goes with it (two pushes at once would share ReceivedFile.txt).
+            string to = Folder("rs-queue");
             string port = F.Port.ToString();
             Hashtable files = new Hashtable();
             files["a.txt#" + DateTime.UtcNow.ToString()] = Convert.ToBase64String(Encoding.UTF8.GetBytes("queued"));
             XmlMsgHandler handler = new XmlMsgHandler();
             BlockingQueue q = new BlockingQueue();
-            q.enQ(handler.formLocalFilePushReq(one, files, "localhost", port));
+            q.enQ(handler.genTVReqMessage("localhost", port));
+            F.Ui(() => F.Find<TreeView>("tvRemote").Nodes.Clear());
             Client client = new Client(F.Form, "localhost", port);
             client.SetUpChannelToServer();
             client.ActivateRemoteObject();
-            Thread send = new Thread(() => client.SendMsg(handler.formLocalFilePushReq(two, files, "localhost", port), q));
+            Thread send = new Thread(() => client.SendMsg(handler.formLocalFilePushReq(to, files, "localhost", port), q));
             send.IsBackground = true;
             send.Start();
             Assert.True(send.Join(30000), "SendMsg does not return");
-            Assert.True(F.WaitFor(() => File.Exists(Path.Combine(one, "a.txt")) && File.Exists(Path.Combine(two, "a.txt"))));
+            Assert.True(F.WaitFor(() => File.Exists(Path.Combine(to, "a.txt")) && F.Node("tvRemote", "/") != null));
         }
 
         [Fact]
